@@ -363,6 +363,7 @@ namespace DrugDataNew2
                         lbl1Form.Text = "Form: " + drug.Form;
                         lblDosage.Text = "Dosage: " + drug.Dosage;
                         lblLabler.Text = "Labler: " + drug.Labler;
+                        lblPharmClass.Text = "Pharm Class: " + drug.PharmClass;
                         Popup.IsVisible = true;
                     }
                     catch (Exception)

@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading.Tasks;
 using System.Reflection;
 using System.Xml.Linq;
+using Drugs2017;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -32,6 +33,7 @@ namespace DrugDataNew2
 
 			btnClose.Clicked += BtnClose_Clicked;
 			btnDocument.Clicked += BtnDocument_Clicked;
+			btnBack.Clicked += BtnBack_Clicked;
 
 			// set the default mode
 			pkrSearchMode.SelectedIndexChanged += PkrSearchMode_SelectedIndexChanged; 

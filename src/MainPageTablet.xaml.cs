@@ -7,6 +7,7 @@ namespace DrugDataNew2
     using Xamarin.Forms;
     using System.Xml.Linq;
     using System.Reflection;
+    using Drugs2017;
     using System.Threading.Tasks;
     using Xamarin.Forms.Xaml;
 
@@ -30,6 +31,7 @@ namespace DrugDataNew2
 
             btnClose.Clicked += BtnClose_Clicked;
             btnDocument.Clicked += BtnDocument_Clicked;
+            btnBack.Clicked += BtnBack_Clicked;
             
             pkrSearchMode.SelectedIndexChanged += PkrSearchMode_SelectedIndexChanged;
             // This runs after the handler is attached, so it fires
