@@ -65,6 +65,7 @@ namespace DrugDataNew2
         {
             
             Popup.IsVisible = false;
+            ListView1.SelectedItem = null;
         }
 
         private void Searchbar_TextChanged(object sender, TextChangedEventArgs e)
@@ -346,14 +347,17 @@ namespace DrugDataNew2
 
         private void ListView1_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
+            // Clearing the selection yields a null item; the popup keeps the drug it shows.
+            if (ListView1.SelectedItem == null)
+            {
+                return;
+            }
             if (Application.Current.Properties.ContainsKey("Mode"))
             {
                 if (Application.Current.Properties["Mode"].ToString() == "RX")
                 {
                     try
                     {
-                        // Clearing the selection yields a null item. The member access below then
-                        // throws, the empty catch swallows it, and the popup stays as it was.
                         var drug = (Drug)ListView1.SelectedItem;
                         // BtnDocument_Clicked reads this field, so it must be set before the
                         // documentation button can be used.

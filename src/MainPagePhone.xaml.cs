@@ -75,6 +75,7 @@ namespace DrugDataNew2
 		{
 			// this shoud void the popup;
 			Popup.IsVisible = false;
+			ListView1.SelectedItem = null;
 		}
 
 		private void Searchbar_TextChanged(object sender, TextChangedEventArgs e)

@@ -73,6 +73,7 @@ namespace DrugDataNew2
         private void BtnClose_Clicked(object sender, EventArgs e)
         {
             Popup.IsVisible = false;
+            ListView1.SelectedItem = null;
         }
 
         private void Searchbar_TextChanged(object sender, TextChangedEventArgs e)
@@ -338,6 +339,11 @@ namespace DrugDataNew2
         private void ListView1_ItemSelected(object sender, SelectedItemChangedEventArgs e)
         {
 
+            // Clearing the selection yields a null item; the popup keeps the drug it shows.
+            if (ListView1.SelectedItem == null)
+            {
+                return;
+            }
 
 
             if (Application.Current.Properties.ContainsKey("Mode"))

@@ -1,6 +1,7 @@
 using System.Collections;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using DrugDataNew2;
 using Drugs2017;
@@ -156,6 +157,11 @@ namespace DrugDataNew2.Tests
             Start(idiom, "tap Prescription", "type zol", "select 1", "tap View Documentation");
 
             Assert.Contains("OPEN https://dailymed.nlm.nih.gov/dailymed/search.cfm?query=Zoloft", output.ToString());
+
+            // The device's list clears its selection when its rows are reloaded; the popup stays.
+            Find<ListView>("ListView1").SelectedItem = null;
+            device.Run("tap View Documentation");
+            Assert.Equal(2, Regex.Matches(output.ToString(), "OPEN .*query=Zoloft").Count);
         }
 
         [Theory]
