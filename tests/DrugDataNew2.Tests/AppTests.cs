@@ -158,7 +158,7 @@ namespace DrugDataNew2.Tests
 
             Assert.Contains("OPEN https://dailymed.nlm.nih.gov/dailymed/search.cfm?query=Zoloft", output.ToString());
 
-            // The device's list clears its selection when its rows are reloaded; the popup stays.
+            // A real device's list clears its selection when its rows are reloaded; the popup stays.
             Find<ListView>("ListView1").SelectedItem = null;
             device.Run("tap View Documentation");
             Assert.Equal(2, Regex.Matches(output.ToString(), "OPEN .*query=Zoloft").Count);
