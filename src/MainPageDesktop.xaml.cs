@@ -58,7 +58,7 @@ namespace DrugDataNew2
         {
             // Uses SelectedDrug, which only the RX path sets. The button is hidden in the other
             // mode (see LoadData), so it is only reachable after choosing a prescription drug.
-            Device.OpenUri(new Uri(SelectedDrug.URL.ToString()));
+            Device.OpenUri(new Uri(SelectedDrug.URL));
         }
 
         private void BtnClose_Clicked(object sender, EventArgs e)
@@ -106,7 +106,7 @@ namespace DrugDataNew2
                             foreach (var item in DataList)
                             {
                                 
-                                // An item whose Name is null throws on ToString, and that
+                                // An item whose Name is null throws on IndexOf, and that
                                 // exception is caught here, so the item is just skipped and the
                                 // rest are still searched.
                                 try
@@ -114,7 +114,7 @@ namespace DrugDataNew2
                                     // IndexOf == 0 makes this a prefix match that ignores case
                                     // under the current culture. "asp" matches "Aspirin" but not
                                     // "Baby Aspirin", where the match is at index 5.
-                                    if ((item.Name).ToString().IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
+                                    if (item.Name.IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
                                     {
 
                                         ct += 1;
@@ -175,7 +175,7 @@ namespace DrugDataNew2
                             {
                                 // This is the same prefix rule as the name search, applied to the
                                 // active ingredient instead.
-                                if ((item.Generic).ToString().IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
+                                if (item.Generic.IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
                                 {
 
                                     ct += 1;
@@ -241,7 +241,7 @@ namespace DrugDataNew2
                                 
                                 try
                                 {
-                                    if ((item.Name).ToString().IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
+                                    if (item.Name.IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
                                     {
 
                                         ct += 1;
@@ -300,7 +300,7 @@ namespace DrugDataNew2
                             {
                                 // Prefix match on Generic, which the header labels "Ingredients"
                                 // in this mode.
-                                if ((item.Generic).ToString().IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
+                                if (item.Generic.IndexOf(SearchWord, StringComparison.CurrentCultureIgnoreCase) == 0)
                                 {
 
                                     ct += 1;
@@ -430,12 +430,12 @@ namespace DrugDataNew2
                         // PharmClass gives null instead, so that element is optional.
                         DataList = Doc.Descendants("Item").Select(x => new Drug()
                         {
-                            Name = x.Element("Name").Value.ToString(),
-                            Generic = x.Element("Generic").Value.ToString(),
-                            Form = x.Element("Form").Value.ToString(),
-                            Dosage = x.Element("Dosage").Value.ToString(),
-                            Labler = x.Element("Labler").Value.ToString(),
-                            URL = x.Element("URL").Value.ToString(),
+                            Name = x.Element("Name").Value,
+                            Generic = x.Element("Generic").Value,
+                            Form = x.Element("Form").Value,
+                            Dosage = x.Element("Dosage").Value,
+                            Labler = x.Element("Labler").Value,
+                            URL = x.Element("URL").Value,
                             PharmClass = (string)x.Element("PharmClass"),
                         }).ToList();
                         // Clearing first forces the ListView to rebind to the newly built list.
@@ -470,11 +470,11 @@ namespace DrugDataNew2
                         DataList2.Clear();
                         DataList2 = Doc.Descendants("Item").Select(x => new Drug2()
                         {
-                            Name = x.Element("Name").Value.ToString(),
-                            Generic = x.Element("Generic").Value.ToString(),
-                            Form = x.Element("Form").Value.ToString(),
-                            Dosage = x.Element("Dosage").Value.ToString(),
-                            Labler = x.Element("Labler").Value.ToString(),
+                            Name = x.Element("Name").Value,
+                            Generic = x.Element("Generic").Value,
+                            Form = x.Element("Form").Value,
+                            Dosage = x.Element("Dosage").Value,
+                            Labler = x.Element("Labler").Value,
                         }).ToList();
                         ListView1.ItemsSource = DataList2;
 

@@ -68,7 +68,7 @@ namespace DrugDataNew2
 		{
 			// SelectedDrug is set only by an RX selection, so this throws if no Rx product has
 			// been chosen.
-			Device.OpenUri(new Uri(SelectedDrug.URL.ToString()));
+			Device.OpenUri(new Uri(SelectedDrug.URL));
 		}
 
 		private void BtnClose_Clicked(object sender, EventArgs e)
@@ -110,13 +110,13 @@ namespace DrugDataNew2
 							{
 								foreach (Drug row in DataList)
 								{
-									// A row whose Name is null throws on ToString and is skipped
+									// A row whose Name is null throws on IndexOf and is skipped
 									// by the empty catch.
 									try
 									{
 										// using starts with as it is the one closest to contains(obviously could use contains)
 										// but it works for now
-										if (row.Name.ToString().IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
+										if (row.Name.IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
 										{
 											Counter++;
 											SearchList.Add(row);
@@ -154,7 +154,7 @@ namespace DrugDataNew2
 								{
 									try
 									{
-										if (row.Generic.ToString().IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
+										if (row.Generic.IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
 										{
 											Counter++;
 											SearchList.Add(row);
@@ -227,7 +227,7 @@ namespace DrugDataNew2
 								{
 									try
 									{
-										if (row.Name.ToString().IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
+										if (row.Name.IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
 										{
 											Counter++;
 											SearchList2.Add(row);
@@ -261,7 +261,7 @@ namespace DrugDataNew2
 								{
 									try
 									{
-										if (row.Generic.ToString().IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
+										if (row.Generic.IndexOf(SearchString, StringComparison.CurrentCultureIgnoreCase) == 0)
 										{
 											Counter++;
 											SearchList2.Add(row);
@@ -340,7 +340,7 @@ namespace DrugDataNew2
 					}
 					catch (Exception ex)
 					{
-						DisplayAlert("Error:", ex.Message.ToString(), "OK");
+						DisplayAlert("Error:", ex.Message, "OK");
 					}
 				}
 				else
@@ -366,7 +366,7 @@ namespace DrugDataNew2
 					}
 					catch (Exception ex)
 					{
-						DisplayAlert("Error:", ex.Message.ToString(), "OK");
+						DisplayAlert("Error:", ex.Message, "OK");
 					}
 				}
 			}
@@ -416,12 +416,12 @@ namespace DrugDataNew2
 						DataList = Doc.Descendants("Item").Select(x => new Drug()
 						{
 
-							Name = x.Element("Name").Value.ToString(),
-							Generic = x.Element("Generic").Value.ToString(),
-							Form = x.Element("Form").Value.ToString(),
-							Dosage = x.Element("Dosage").Value.ToString(),
-							Labler = x.Element("Labler").Value.ToString(),
-							URL = x.Element("URL").Value.ToString(),
+							Name = x.Element("Name").Value,
+							Generic = x.Element("Generic").Value,
+							Form = x.Element("Form").Value,
+							Dosage = x.Element("Dosage").Value,
+							Labler = x.Element("Labler").Value,
+							URL = x.Element("URL").Value,
 							PharmClass = (string)x.Element("PharmClass")
 
 						}).ToList();
@@ -463,11 +463,11 @@ namespace DrugDataNew2
 						// it was.
 						DataList2 = Doc.Descendants("Item").Select(x => new Drug2()
 						{
-							Name = x.Element("Name").Value.ToString(),
-							Generic = x.Element("Generic").Value.ToString(),
-							Form = x.Element("Form").Value.ToString(),
-							Dosage = x.Element("Dosage").Value.ToString(),
-							Labler = x.Element("Labler").Value.ToString()
+							Name = x.Element("Name").Value,
+							Generic = x.Element("Generic").Value,
+							Form = x.Element("Form").Value,
+							Dosage = x.Element("Dosage").Value,
+							Labler = x.Element("Labler").Value
 						}).ToList();
 
 						ListView1.ItemsSource = DataList2;

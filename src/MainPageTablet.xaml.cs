@@ -67,7 +67,7 @@ namespace DrugDataNew2
         {
             // SelectedDrug is set only in prescription mode. The button is hidden in the other
             // mode by LoadData.
-            Device.OpenUri(new Uri(SelectedDrug.URL.ToString()));
+            Device.OpenUri(new Uri(SelectedDrug.URL));
         }
 
         private void BtnClose_Clicked(object sender, EventArgs e)
@@ -115,7 +115,7 @@ namespace DrugDataNew2
                                     // This is a case-insensitive ordinal prefix match. "asp"
                                     // matches "Aspirin" but not "Baby Aspirin", because the match
                                     // must start at index 0.
-                                    if (p.Name.ToString().IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
+                                    if (p.Name.IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
                                         counter++;
 
@@ -163,7 +163,7 @@ namespace DrugDataNew2
                                 {
                                     // This is the same prefix rule, applied to the Generic text
                                     // instead of the Name.
-                                    if (p.Generic.ToString().IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
+                                    if (p.Generic.IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
                                     {
                                         counter++;
 
@@ -238,7 +238,7 @@ namespace DrugDataNew2
 
                                     try
                                     {
-                                        if (p.Name.ToString().IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
+                                        if (p.Name.IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
                                         {
                                             counter++;
 
@@ -285,7 +285,7 @@ namespace DrugDataNew2
                                         // In this mode the picker's second entry reads
                                         // "Ingredients", but the match is still made against
                                         // Generic.
-                                        if (p.Generic.ToString().IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
+                                        if (p.Generic.IndexOf(search, StringComparison.OrdinalIgnoreCase) == 0)
                                         {
                                             counter++;
 
@@ -371,7 +371,7 @@ namespace DrugDataNew2
                     }
                     catch (Exception ex)
                     {
-                        DisplayAlert("Error:", ex.Message.ToString(), "OK");
+                        DisplayAlert("Error:", ex.Message, "OK");
 
                     }
                 }
@@ -397,7 +397,7 @@ namespace DrugDataNew2
                     }
                     catch (Exception ex)
                     {
-                        DisplayAlert("Error:", ex.Message.ToString(), "OK");
+                        DisplayAlert("Error:", ex.Message, "OK");
 
                     }
                 }
@@ -443,13 +443,13 @@ namespace DrugDataNew2
                         // element is missing.
                         DataList = Doc.Descendants("Item").Select(x => new Drug
                         {
-                            Name = x.Element("Name").Value.ToString(),
-                            Generic = x.Element("Generic").Value.ToString(),
+                            Name = x.Element("Name").Value,
+                            Generic = x.Element("Generic").Value,
 
-                            Form = x.Element("Form").Value.ToString(),
-                            Dosage = x.Element("Dosage").Value.ToString(),
-                            Labler = x.Element("Labler").Value.ToString(),
-                            URL = x.Element("URL").Value.ToString(),
+                            Form = x.Element("Form").Value,
+                            Dosage = x.Element("Dosage").Value,
+                            Labler = x.Element("Labler").Value,
+                            URL = x.Element("URL").Value,
                             PharmClass = (string)x.Element("PharmClass")
                         }).ToList();
 
@@ -488,12 +488,12 @@ namespace DrugDataNew2
                         // parse throws.
                         DataList2 = Doc.Descendants("Item").Select(x => new Drug2
                         {
-                            Name = x.Element("Name").Value.ToString(),
-                            Generic = x.Element("Generic").Value.ToString(),
+                            Name = x.Element("Name").Value,
+                            Generic = x.Element("Generic").Value,
 
-                            Form = x.Element("Form").Value.ToString(),
-                            Dosage = x.Element("Dosage").Value.ToString(),
-                            Labler = x.Element("Labler").Value.ToString()
+                            Form = x.Element("Form").Value,
+                            Dosage = x.Element("Dosage").Value,
+                            Labler = x.Element("Labler").Value
 
                         }).ToList();
 
