@@ -380,13 +380,13 @@ namespace DrugDataNew2
                     {
                         // The cast must match the list loaded for the mode; Drug2 items only ever
                         // come from the non-RX path.
-                        var Drug = (Drug2)ListView1.SelectedItem;
-                        SelectedDrug2 = Drug;
-                        lblName.Text = "Drug Name: " + Drug.Name;
-                        lbl1Generic.Text = "Active Ingredient: " + Drug.Generic;
-                        lbl1Form.Text = "Form: " + Drug.Form;
-                        lblDosage.Text = "Dosage: " + Drug.Dosage;
-                        lblLabler.Text = "Labler: " + Drug.Labler;
+                        var drug = (Drug2)ListView1.SelectedItem;
+                        SelectedDrug2 = drug;
+                        lblName.Text = "Drug Name: " + drug.Name;
+                        lbl1Generic.Text = "Active Ingredient: " + drug.Generic;
+                        lbl1Form.Text = "Form: " + drug.Form;
+                        lblDosage.Text = "Dosage: " + drug.Dosage;
+                        lblLabler.Text = "Labler: " + drug.Labler;
                         Popup.IsVisible = true;
                     }
                     catch (Exception)

@@ -325,8 +325,7 @@ namespace DrugDataNew2
 					{
 						// The cast relies on the ListView holding Drug items in RX mode; a Drug2
 						// here would throw and be shown as an error alert.
-						Drug SelectedDrug = (Drug)ListView1.SelectedItem;
-						this.SelectedDrug = SelectedDrug;
+						SelectedDrug = (Drug)ListView1.SelectedItem;
 
 
 						// this should display the popup
@@ -352,8 +351,7 @@ namespace DrugDataNew2
 					{
 						// The document button is hidden in this mode, and SelectedDrug is never
 						// set from a Drug2, so its URL is never used.
-						Drug2 SelectedDrug2 = (Drug2)ListView1.SelectedItem;
-						this.SelectedDrug2 = SelectedDrug2;
+						SelectedDrug2 = (Drug2)ListView1.SelectedItem;
 
 
 						// this should display the popup
