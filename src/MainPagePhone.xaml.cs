@@ -122,7 +122,7 @@ namespace DrugDataNew2
 											SearchList.Add(row);
 										}
 									}
-									catch (Exception errormm)
+									catch (Exception ex)
 									{
 
 									}
@@ -160,7 +160,7 @@ namespace DrugDataNew2
 											SearchList.Add(row);
 										}
 									}
-									catch (Exception errormmgen)
+									catch (Exception ex)
 									{
 
 									}
@@ -233,7 +233,7 @@ namespace DrugDataNew2
 											SearchList2.Add(row);
 										}
 									}
-									catch (Exception xx)
+									catch (Exception ex)
 									{
 
 									}
@@ -267,7 +267,7 @@ namespace DrugDataNew2
 											SearchList2.Add(row);
 										}
 									}
-									catch (Exception errormmgen)
+									catch (Exception ex)
 									{
 
 									}
